@@ -104,10 +104,11 @@ namespace Lorlatro.RealtimeWellLog
             start.ShouldNotLessThan(-1);
 
             // Cached prefixes are valid only for one CurrentTime; any new record moves it and
-            // makes every cached window stale.
+            // makes every cached window stale, points and values alike, since they share the time.
             if (this._lastClearTime != this.LogSet.CurrentTime)
             {
-                cache.Clear();
+                PointsCache.Clear();
+                ValuesCache.Clear();
                 this._lastClearTime = this.LogSet.CurrentTime;
             }
 

@@ -1,0 +1,40 @@
+-- The tables the library reads and writes. A well's real-time view is a table named by its
+-- SYS_WELLBORE.SSLJSJB, with the columns TIME (DATE), GK (VARCHAR2) and the NUMBER readings of
+-- LorlatroRealtimeDataService._wellLogFieldNames.
+
+CREATE TABLE SYS_WELLBORE (
+    WELLBORE_ID VARCHAR2(64),
+    WELLBORE_NAME VARCHAR2(64),
+    SSLJSJB VARCHAR2(64),
+    ISTRANSIT_MUDLOG NUMBER(1)
+);
+
+CREATE TABLE PROC_BHA_DETAILS (
+    JTH VARCHAR2(64),
+    ZJZHBH NUMBER(10),
+    ZJXH NUMBER(10)
+);
+
+CREATE TABLE WARN_RECORD (
+    ID VARCHAR2(64),
+    JTH VARCHAR2(64),
+    FXMC VARCHAR2(200),
+    FSSJ DATE,
+    FXDJ NUMBER,
+    JS NUMBER,
+    BJXQ VARCHAR2(2000),
+    MXMC VARCHAR2(200),
+    GK VARCHAR2(200)
+);
+
+CREATE TABLE WARN_RECORD1 (
+    ID VARCHAR2(64),
+    JTH VARCHAR2(64),
+    FXMC VARCHAR2(200),
+    FSSJ DATE,
+    FXDJ NUMBER,
+    JS NUMBER,
+    BJXQ VARCHAR2(2000),
+    MXMC VARCHAR2(200),
+    GK VARCHAR2(200)
+);

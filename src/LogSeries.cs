@@ -93,8 +93,8 @@ namespace Lorlatro.RealtimeWellLog
         /// <summary>
         /// Works on a newest-first sequence. Take keeps everything up to and including the first
         /// item at least `end` seconds old. Skip then drops everything up to and including the
-        /// first item at least `start` seconds old. With one record per second at ages 0..9, end=5
-        /// keeps ages 0..5, and start=2 then leaves ages 3, 4 and 5.
+        /// first item at least `start` seconds old; a start of -1 skips nothing. With one record per
+        /// second at ages 0..9, end=5 keeps ages 0..5, and start=2 then leaves ages 3, 4 and 5.
         /// </summary>
         private List<V> getData<V>(int start, int end, Dictionary<int, List<V>> cache, Func<IEnumerable<V>> getValues)
         {
@@ -124,7 +124,7 @@ namespace Lorlatro.RealtimeWellLog
             }
 
             return source
-                .Skip(this.LogSet.GetFirstRecordIndexForPast(start) + 1)
+                .Skip(start < 0 ? 0 : this.LogSet.GetFirstRecordIndexForPast(start) + 1)
                 .ToList();
         }
     }

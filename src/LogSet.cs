@@ -245,7 +245,7 @@ namespace Lorlatro.RealtimeWellLog
 
         /// <summary>
         /// This is the same prefix-and-skip windowing as LogSeries.getData, over whole records.
-        /// Here start is not checked against -1.
+        /// Here start is not checked against -1; any start below 0 skips nothing.
         /// </summary>
         public List<ILogRecord> GetRecordsByPastTime(int start, int end)
         {
@@ -270,7 +270,7 @@ namespace Lorlatro.RealtimeWellLog
             // A new list is returned on each call, so callers may change it without touching the
             // cached prefix.
             return source
-                .Skip(this.GetFirstRecordIndexForPast(start) + 1)
+                .Skip(start < 0 ? 0 : this.GetFirstRecordIndexForPast(start) + 1)
                 .ToList();
         }
 

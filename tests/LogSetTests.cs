@@ -49,6 +49,15 @@ namespace Lorlatro.RealtimeWellLog.Tests
         }
 
         [Fact]
+        public async Task WindowsOfTheLastSecondsHoldTheNewestRecord()
+        {
+            var set = (await startWell("W11", 9)).LogSet;
+
+            Assert.Equal(new decimal?[] { 1004.5m, 1004m, 1003.5m, 1003m }, set.DataSeries_DEPTH.GetValuesInSeconds(3));
+            Assert.Equal(new[] { 9, 8, 7, 6 }, seconds(set.GetRecordsByPastTime(3)));
+        }
+
+        [Fact]
         public async Task CachedWindowsAreRenewedAfterANewRecord()
         {
             var service = await startWell("W9B", 5);

@@ -221,9 +221,9 @@ namespace Lorlatro.RealtimeWellLog
             }
 
             LastTimeDistChangedRecord = lastTimeDistChangedRecord;
-            // An empty list throws here, after the flag has been set and any earlier rows have
-            // been kept.
-            var t = records.First();
+            // An empty list leaves CurrentTime and CurrentDepth as they are; the flag stays set.
+            var t = records.FirstOrDefault();
+            if (t == null) return;
             this.CurrentTime = t.TIME;
             this.CurrentDepth = t.DEPTH ?? CurrentDepth;
         }

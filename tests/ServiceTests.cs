@@ -74,6 +74,18 @@ namespace Lorlatro.RealtimeWellLog.Tests
         }
 
         [Fact]
+        public async Task EmptyHistoryInitializesAndThenTakesRows()
+        {
+            AddWell("W3B");
+            var service = new LorlatroRealtimeDataService("W3B");
+            await service.Initialize();
+
+            AddRecords("W3B", 0, 1);
+            Assert.Equal(T0.AddSeconds(1), (await service.RefreshLogSetAsync()).TIME);
+            Assert.Equal(2, service.LogSet.GetAllRecords().Count());
+        }
+
+        [Fact]
         public async Task BhaRefreshTakesHigherAssemblyInZjxhOrder()
         {
             AddWell("W4");

@@ -1,4 +1,5 @@
 using Lorlatro.RealtimeWellLog.Data.Access;
+using System.Configuration;
 using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
@@ -25,6 +26,28 @@ namespace Lorlatro.RealtimeWellLog.Tests
 
             Assert.Equal("RT_W1A", wells.Single(w => w.wellbore_name == "W1A").ssljsjb);
             Assert.DoesNotContain(wells, w => w.wellbore_name == "W1B" || w.wellbore_name == "W1C");
+        }
+
+        [Fact]
+        public void ServicesDoNotStartWithoutTheConnectionString()
+        {
+            AddWell("W1D");
+            var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            var entry = config.ConnectionStrings.ConnectionStrings["Lorlatro"];
+            config.ConnectionStrings.ConnectionStrings.Remove(entry);
+            config.Save();
+            ConfigurationManager.RefreshSection("connectionStrings");
+            try
+            {
+                Assert.Throws<ConfigurationErrorsException>(() => new WellDataServices());
+                Assert.Throws<ConfigurationErrorsException>(() => new LorlatroRealtimeDataService("W1D"));
+            }
+            finally
+            {
+                config.ConnectionStrings.ConnectionStrings.Add(new ConnectionStringSettings(entry.Name, entry.ConnectionString));
+                config.Save();
+                ConfigurationManager.RefreshSection("connectionStrings");
+            }
         }
 
         [Fact]

@@ -38,14 +38,14 @@ namespace Lorlatro.RealtimeWellLog.Data.Access
         public LorlatroRealtimeDataService(string jth, int maxCount = 500, ILogger logger = null) : base(jth, maxCount, logger)
         {
             // A missing "Lorlatro" connection string entry makes the indexer return null, and
-            // .ConnectionString then throws, so the built-in default is used.
+            // .ConnectionString then throws; no built-in database account stands in for it.
             try
             {
                 _CONNECTION_STRING = ConfigurationManager.ConnectionStrings["Lorlatro"].ConnectionString;
             }
             catch
             {
-                _CONNECTION_STRING = "Data Source=(DESCRIPTION=(ADDRESS_LIST=(ADDRESS=(PROTOCOL=TCP)(HOST=10.230.38.51)(PORT=1521)))(CONNECT_DATA=(SERVICE_NAME=ky)));User Id=lorlatro-new; Password=<password>;";
+                throw new ConfigurationErrorsException("配置文件缺少数据库连接字符串 Lorlatro!");
             }
 
             _db = new OracleDatabaseHelper(_CONNECTION_STRING, logger);

@@ -21,15 +21,15 @@ namespace Lorlatro.RealtimeWellLog.Data.Access
         public WellDataServices(ILogger logger = null)
         {
             _logger = logger;
-            // A missing "Lorlatro" entry throws on .ConnectionString, so the built-in default is
-            // used instead.
+            // A missing "Lorlatro" entry throws on .ConnectionString; no built-in database account
+            // stands in for it.
             try
             {
                 _connection_string = ConfigurationManager.ConnectionStrings["Lorlatro"].ConnectionString;
             }
             catch
             {
-                _connection_string = "Data Source=(DESCRIPTION=(ADDRESS_LIST=(ADDRESS=(PROTOCOL=TCP)(HOST=203.0.113.5)(PORT=1521)))(CONNECT_DATA=(SERVICE_NAME=ky)));User Id=c##lorlatro_new; Password=<password>;";
+                throw new ConfigurationErrorsException("配置文件缺少数据库连接字符串 Lorlatro!");
             }
 
             _db = new OracleDatabaseHelper(_connection_string, logger);

@@ -6,7 +6,7 @@ using System.Linq;
 namespace Lorlatro.RealtimeWellLog
 {
     /// <summary>
-    /// LogData 的回顾工具, 提供一些"方法", 以便其他代码可方便使用 LogData .
+    /// LogSet 的回顾工具, 提供一些"方法", 以便其他代码可方便使用 LogSet .
     /// </summary>
     /// <typeparam name="T"></typeparam>
     public sealed class LogSeries<T> : ILogSeries<T>

@@ -24,7 +24,7 @@ namespace Lorlatro.RealtimeWellLog.Data.Access
         public string isactive { get; set; }
 
         /// <summary>
-        /// 邻井设计井较老
+        /// 实时录井数据视图名称
         /// </summary>
         public string ssljsjb { get; set; }
 
